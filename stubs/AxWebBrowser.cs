@@ -1,0 +1,132 @@
+// Stand-in for Internet Explorer's ActiveX browser control (AxSHDocVw.AxWebBrowser), a Windows-only
+// renderer that can't be had here. A plain control with the members frmChatterbox uses: Navigate reads
+// a local page (file: URL), shows its text with each <A href> as a clickable link, and raises
+// BeforeNavigate2 and NavigateComplete2 as the real control does. Clicking a link navigates to it.
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+namespace AxSHDocVw
+{
+    public class DWebBrowserEvents2_BeforeNavigate2Event
+    {
+        public object uRL;
+        public bool cancel;
+
+        public DWebBrowserEvents2_BeforeNavigate2Event(object uRL)
+        {
+            this.uRL = uRL;
+        }
+    }
+
+    public class DWebBrowserEvents2_NavigateComplete2Event
+    {
+        public object uRL;
+
+        public DWebBrowserEvents2_NavigateComplete2Event(object uRL)
+        {
+            this.uRL = uRL;
+        }
+    }
+
+    public delegate void DWebBrowserEvents2_BeforeNavigate2EventHandler(object sender, DWebBrowserEvents2_BeforeNavigate2Event e);
+
+    public delegate void DWebBrowserEvents2_NavigateComplete2EventHandler(object sender, DWebBrowserEvents2_NavigateComplete2Event e);
+
+    public class AxWebBrowser : Panel, ISupportInitialize
+    {
+        public event DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
+        public event DWebBrowserEvents2_NavigateComplete2EventHandler NavigateComplete2;
+        public ContainerControl ContainingControl;
+        public AxHost.State OcxState;
+        public readonly LinkLabel Page = new LinkLabel();
+        private string location = "";
+
+        public AxWebBrowser()
+        {
+            AutoScroll = true;
+            BackColor = System.Drawing.SystemColors.Window;
+            Page.AutoSize = true;
+            Page.LinkClicked += Page_LinkClicked;
+            Controls.Add(Page);
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        public void Navigate(string url, ref object flags, ref object targetFrameName, ref object postData, ref object headers)
+        {
+            if (InvokeRequired && IsHandleCreated)
+                BeginInvoke(new MethodInvoker(delegate { Go(url); }));
+            else
+                Go(url);
+        }
+
+        private void Go(string url)
+        {
+            DWebBrowserEvents2_BeforeNavigate2Event before = new DWebBrowserEvents2_BeforeNavigate2Event(url);
+            if (BeforeNavigate2 != null)
+                BeforeNavigate2(this, before);
+            if (before.cancel)
+                return;
+            string path = Regex.Replace(url, "[?#][\\s\\S]*$", "");
+            if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+                path = "/" + path.Substring(5).TrimStart('/');
+            if (File.Exists(path))
+                Show(File.ReadAllText(path));
+            location = url;
+            if (NavigateComplete2 != null)
+                NavigateComplete2(this, new DWebBrowserEvents2_NavigateComplete2Event(url));
+        }
+
+        // The page's text, with its links; tags other than <A href> are dropped
+        private void Show(string html)
+        {
+            html = Regex.Replace(html, "<HEAD>[\\s\\S]*?</HEAD>|[\\r\\n\\t]", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<(BR|HR|/P)[^>]*>", "\n", RegexOptions.IgnoreCase);
+            System.Collections.ArrayList links = new System.Collections.ArrayList();
+            string text = "";
+            Regex link = new Regex("<A[^>]*?href=\"([^\"]*)\"[^>]*>([\\s\\S]*?)</A>|<[^>]*>|&[#0-9a-z]+;", RegexOptions.IgnoreCase);
+            int at = 0;
+            foreach (Match m in link.Matches(html))
+            {
+                text += html.Substring(at, m.Index - at);
+                at = m.Index + m.Length;
+                if (m.Value.StartsWith("&"))
+                    text += Decode(m.Value);
+                else if (m.Groups[1].Success)
+                {
+                    string label = Decode(Regex.Replace(m.Groups[2].ToString(), "<[^>]*>", ""));
+                    links.Add(new LinkLabel.Link(text.Length, label.Length, m.Groups[1].ToString()));
+                    text += label;
+                }
+            }
+            Page.Text = text + html.Substring(at);
+            Page.Links.Clear();
+            foreach (LinkLabel.Link l in links)
+                Page.Links.Add(l);
+            Page.MaximumSize = new System.Drawing.Size(Math.Max(ClientSize.Width - 4, 1), 0);
+        }
+
+        private static string Decode(string s)
+        {
+            return s.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&#91;", "[").Replace("&#93;", "]").Replace("&amp;", "&");
+        }
+
+        private void Page_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            string href = e.Link.LinkData.ToString();
+            string page = Regex.Replace(location, "[?#][\\s\\S]*$", "");
+            if (href.IndexOf(':') < 0)
+                href = page.Substring(0, page.LastIndexOf('/') + 1) + href;
+            Go(href);
+        }
+    }
+}
