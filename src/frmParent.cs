@@ -505,7 +505,13 @@ namespace E2LinkAndLogger
         [STAThread]
         static void Main()
         {
+            Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
             Application.Run(new frmParent());
+        }
+
+        private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            LogErrors("PT", "50", e.Exception.Message + "\r\n" + e.Exception.StackTrace);
         }
 
         private void menuItem4_Click(object sender, System.EventArgs e)

@@ -528,7 +528,7 @@ namespace E2LinkAndLogger
 		{
 			lblHomenode.LinkVisited = true;
 			Random random = new Random();
-			System.Diagnostics.Process.Start(userPreferences.Server + "index.pl?node_id=" + writeupID + "&lastnode_id=" + userPreferences.GetLastNodeID() + "");
+			System.Diagnostics.Process.Start(userPreferences.Server + "index.pl?node=" + lblHomenode.Text + "&lastnode_id=" + userPreferences.GetLastNodeID() + "");
 		}
 
 	}

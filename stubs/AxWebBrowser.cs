@@ -71,14 +71,19 @@ namespace AxSHDocVw
 
         private void Go(string url)
         {
-            DWebBrowserEvents2_BeforeNavigate2Event before = new DWebBrowserEvents2_BeforeNavigate2Event(url);
+            // A local page's URL is reported in its canonical form, file:///path, as a browser does
+            string path = Regex.Replace(url, "[?#][\\s\\S]*$", "");
+            string canonical = url;
+            if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+            {
+                path = "/" + path.Substring(5).TrimStart('/');
+                canonical = "file://" + path + url.Substring(url.Length - Regex.Match(url, "[?#][\\s\\S]*$").Length);
+            }
+            DWebBrowserEvents2_BeforeNavigate2Event before = new DWebBrowserEvents2_BeforeNavigate2Event(canonical);
             if (BeforeNavigate2 != null)
                 BeforeNavigate2(this, before);
             if (before.cancel)
                 return;
-            string path = Regex.Replace(url, "[?#][\\s\\S]*$", "");
-            if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
-                path = "/" + path.Substring(5).TrimStart('/');
             if (File.Exists(path))
                 Show(File.ReadAllText(path));
             location = url;
@@ -89,7 +94,7 @@ namespace AxSHDocVw
         // The page's text, with its links; tags other than <A href> are dropped
         private void Show(string html)
         {
-            html = Regex.Replace(html, "<HEAD>[\\s\\S]*?</HEAD>|[\\r\\n\\t]", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(Regex.Replace(html, "<HEAD>[\\s\\S]*?</HEAD>", "", RegexOptions.IgnoreCase), "\\s+", " ");
             html = Regex.Replace(html, "<(BR|HR|/P)[^>]*>", "\n", RegexOptions.IgnoreCase);
             System.Collections.ArrayList links = new System.Collections.ArrayList();
             string text = "";
