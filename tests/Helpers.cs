@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
@@ -45,6 +47,67 @@ namespace E2LinkAndLogger.Tests
         }
     }
 
+    // The E2 server stand-in, on port 80 as the Login window wants it
+    public sealed class StandIn : IDisposable
+    {
+        public const string Url = "http://127.1/";
+        public readonly E2Server.Server Server = new E2Server.Server(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.xml"));
+
+        public StandIn()
+        {
+            Server.Start(80);
+        }
+
+        // Logs in through the Login window as a new profile, answering its questions, and returns the preferences frmParent makes
+        public UserPreferences LogIn(string username, string password, params string[] answers)
+        {
+            var login = new frmLogin();
+            login.cboUsername.Text = username;
+            login.txtPassword.Text = password;
+            Ui.Field<TextBox>(login, "txtServer").Text = Url;
+            using (new MessageBoxes(answers.Length > 0 ? answers : new[] { "Yes", "No" }))
+                Ui.Call(login, "cmdLogin_Click", login, EventArgs.Empty);
+            return new UserPreferences(username, password);
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    // Answers the message boxes that the code under test shows, in turn, and keeps their texts
+    public sealed class MessageBoxes : IDisposable
+    {
+        public readonly List<string> Texts = new List<string>();
+        private readonly Queue<string> answers;
+        private readonly Timer timer = new Timer { Interval = 50 };
+
+        public MessageBoxes(params string[] answers)
+        {
+            this.answers = new Queue<string>(answers);
+            timer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms)
+                    if (box.GetType().Name == "MessageBoxForm" && box.Visible && answers.Length > 0)
+                    {
+                        Texts.Add(Ui.Field<string>(box, "msgbox_text"));
+                        string answer = this.answers.Count > 0 ? this.answers.Dequeue() : "OK";
+                        foreach (Button b in Ui.Field<Button[]>(box, "buttons"))
+                            if (b != null && b.Text == answer)
+                                b.PerformClick();
+                        break;
+                    }
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+    }
+
     public static class Ui
     {
         public static T Field<T>(object form, string name)
@@ -54,7 +117,7 @@ namespace E2LinkAndLogger.Tests
 
         public static void Call(object form, string name, params object[] args)
         {
-            form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+            form.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(form, args);
         }
 
         // Pumps the window's messages until the condition holds, or fails after the deadline
