@@ -29,5 +29,6 @@ CREATE TABLE MyNode (
 CREATE TABLE MyScratchPad (
     username TEXT,
     nodeTitle TEXT,
-    writeupType TEXT
+    writeupType TEXT,
+    writeupText TEXT
 );

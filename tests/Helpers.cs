@@ -120,6 +120,24 @@ namespace E2LinkAndLogger.Tests
             form.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(form, args);
         }
 
+        // Acts on a dialog of the given type once the code under test shows it
+        public static Timer OnShown<T>(Action<T> act) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is T && f.Visible)
+                    {
+                        timer.Stop();
+                        act((T)f);
+                        break;
+                    }
+            };
+            timer.Start();
+            return timer;
+        }
+
         // Pumps the window's messages until the condition holds, or fails after the deadline
         public static void WaitFor(Func<bool> done, int seconds = 20)
         {
