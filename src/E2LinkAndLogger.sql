@@ -23,7 +23,15 @@ CREATE TABLE MySession (
 
 CREATE TABLE MyNode (
     username TEXT,
-    dateLogged DATETIME
+    dateLogged DATETIME,
+    nodeID TEXT,
+    title TEXT,
+    writeupType TEXT,
+    createTime TEXT,
+    reputation INTEGER,
+    upvotes INTEGER,
+    downvotes INTEGER,
+    cools INTEGER
 );
 
 CREATE TABLE MyScratchPad (

@@ -115,9 +115,9 @@ namespace E2LinkAndLogger.Tests
             return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
         }
 
-        public static void Call(object form, string name, params object[] args)
+        public static object Call(object form, string name, params object[] args)
         {
-            form.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(form, args);
+            return form.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(form, args);
         }
 
         // Acts on a dialog of the given type once the code under test shows it
