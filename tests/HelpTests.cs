@@ -10,11 +10,11 @@ namespace E2LinkAndLogger.Tests
         [Fact]
         public void TheHelpFileBesideTheProgramIsACompiledHelpFileWithThePage()
         {
-            byte[] chm = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(typeof(frmParent).Assembly.Location), "E2LinkAndLoggerClientHelp.chm"));
+            byte[] chm = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "E2LinkAndLoggerClientHelp.chm"));
             string text = Encoding.ASCII.GetString(chm);
 
             Assert.StartsWith("ITSF", text);
-            Assert.Contains("/E2LinkAndLoggerClientHelp.htm", text);
+            Assert.Contains("/E2LinkAndLoggerClientHelp.html", text);
         }
     }
 }
