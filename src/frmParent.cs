@@ -507,6 +507,8 @@ namespace E2LinkAndLogger
         {
             Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
             Application.Run(new frmParent());
+            // The child windows' refresher threads would keep the program running after its main window closes
+            Environment.Exit(0);
         }
 
         private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace E2LinkAndLogger.Tests
+{
+    public class ParentTests
+    {
+        private static frmParent Parent(UserPreferences prefs)
+        {
+            var parent = new frmParent();
+            parent.GetType().GetField("userPreferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(parent, prefs);
+            return parent;
+        }
+
+        [Fact]
+        public void ExitBlanksThePasswordUnlessItIsRemembered()
+        {
+            using (var dir = new WorkDir())
+            {
+                dir.AddNoder("alice", "secret", "0", "http://127.1/", DateTime.Now);
+                dir.AddNoder("bob", "hunter2", "1", "http://127.1/", DateTime.Now);
+
+                Ui.Call(Parent(new UserPreferences("alice", "secret")), "frmParent_Closed", null, EventArgs.Empty);
+                Ui.Call(Parent(new UserPreferences("bob", "hunter2")), "frmParent_Closed", null, EventArgs.Empty);
+
+                Assert.Equal("", dir.Sql("SELECT e2password FROM Noders WHERE username='alice'"));
+                Assert.Equal("hunter2", dir.Sql("SELECT e2password FROM Noders WHERE username='bob'"));
+            }
+        }
+
+        [Fact]
+        public void DeleteUserRemovesTheUsersRecordsThenShowsLogin()
+        {
+            using (var dir = new WorkDir())
+            {
+                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
+                dir.AddNoder("bob", "", "0", "http://127.1/", DateTime.Now);
+                new UserPreferences("bob", "").SetDBPreferences();
+                var prefs = new UserPreferences("alice", "secret");
+                prefs.SetDBPreferences();
+                foreach (string table in new[] { "MySession", "MyNode", "MyScratchPad" })
+                    dir.Sql("INSERT INTO " + table + " (username) VALUES ('alice')");
+                var parent = Parent(prefs);
+                bool loginShown = false;
+
+                using (new MessageBoxes("Yes"))
+                using (Ui.OnShown<frmLogin>(login => { loginShown = true; login.DialogResult = DialogResult.Cancel; }))
+                    Ui.Call(parent, "menuItem3_Click_2", parent, EventArgs.Empty);
+
+                Assert.True(loginShown);
+                foreach (string table in new[] { "MyPreferences", "MySession", "MyNode", "MyScratchPad" })
+                    Assert.Equal(0L, dir.Sql("SELECT COUNT(*) FROM " + table + " WHERE username='alice'"));
+                Assert.NotEqual(0L, dir.Sql("SELECT COUNT(*) FROM MyPreferences WHERE username='bob'"));
+            }
+        }
+
+        [Fact]
+        public void NodeletBoxOpensAWindowAndNewUserClosesThemForLogin()
+        {
+            using (var dir = new WorkDir())
+            {
+                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
+                var parent = Parent(new UserPreferences("alice", "secret"));
+                var nodelets = Ui.Field<ComboBox>(parent, "cboNodelets");
+                nodelets.SelectedItem = "Log Viewer";
+
+                Assert.Same(parent, parent.logViewer.MdiParent);
+                Assert.Equal(0, nodelets.SelectedIndex);
+                Ui.Call(parent, "menuWindowTileVertical_Click", parent, EventArgs.Empty);
+
+                using (Ui.OnShown<frmLogin>(login => login.DialogResult = DialogResult.Cancel))
+                    Ui.Call(parent, "menuFileNew_Click", parent, EventArgs.Empty);
+                Assert.True(parent.logViewer.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void LogViewerGivesTheLogsOfTheDate()
+        {
+            using (var dir = new WorkDir())
+            {
+                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
+                var prefs = new UserPreferences("alice", "secret");
+                var viewer = new frmLogViewer(1, ref prefs);
+                Ui.Field<DateTimePicker>(viewer, "dateTimePicker1").Value = new DateTime(2003, 1, 5);
+
+                Assert.Equal("Day Log: January 5, 2003", Ui.Field<LinkLabel>(viewer, "lblDayLog").Text);
+                Assert.Equal("Dream Log: January 5, 2003", Ui.Field<LinkLabel>(viewer, "lblDreamLog").Text);
+                Assert.Equal("Editor Log: January 2003", Ui.Field<LinkLabel>(viewer, "lblEditorLog").Text);
+                Assert.Equal("Root Log: January 2003", Ui.Field<LinkLabel>(viewer, "lblRootLog").Text);
+            }
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionTheUserAndTheFeaturedWriteups()
+        {
+            using (var dir = new WorkDir())
+            {
+                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
+                var prefs = new UserPreferences("alice", "secret");
+                prefs.LowWU2 = "garage sale";
+                var about = new frmAbout(ref prefs);
+                Ui.Call(about, "frmAbout_Load", about, EventArgs.Empty);
+
+                Assert.StartsWith("E2 Link and Logger Client\r\nv0.9.9.61 beta\r\n", Ui.Field<TextBox>(about, "txtAbout").Text);
+                Assert.Contains("[alice] for using my E2 Client", Ui.Field<TextBox>(about, "txtAbout").Text);
+                Assert.Equal("garage sale", Ui.Field<LinkLabel>(about, "lblLink2").Text);
+            }
+        }
+
+        [Fact]
+        public void FaultsAreAppendedToTheErrorLog()
+        {
+            using (var dir = new WorkDir())
+            {
+                frmParent.LogErrors("PT", "1", "first fault");
+                frmParent.LogErrors("CB", "6", "second fault");
+
+                string log = File.ReadAllText(Path.Combine(dir.Path, "error.log"));
+                Assert.Contains("\tPT\t1\tfirst fault", log);
+                Assert.True(log.IndexOf("first fault") < log.IndexOf("\tCB\t6\tsecond fault"));
+            }
+        }
+    }
+}
