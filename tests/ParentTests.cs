@@ -8,6 +8,9 @@ namespace E2LinkAndLogger.Tests
 {
     public class ParentTests
     {
+        // Where no server listens, so that the threads that a new Login starts end at once
+        private const string NoServer = "http://127.1:9/";
+
         private static frmParent Parent(UserPreferences prefs)
         {
             var parent = new frmParent();
@@ -36,8 +39,8 @@ namespace E2LinkAndLogger.Tests
         {
             using (var dir = new WorkDir())
             {
-                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
-                dir.AddNoder("bob", "", "0", "http://127.1/", DateTime.Now);
+                dir.AddNoder("alice", "secret", "1", NoServer, DateTime.Now);
+                dir.AddNoder("bob", "", "0", NoServer, DateTime.Now);
                 new UserPreferences("bob", "").SetDBPreferences();
                 var prefs = new UserPreferences("alice", "secret");
                 prefs.SetDBPreferences();
@@ -62,7 +65,7 @@ namespace E2LinkAndLogger.Tests
         {
             using (var dir = new WorkDir())
             {
-                dir.AddNoder("alice", "secret", "1", "http://127.1/", DateTime.Now);
+                dir.AddNoder("alice", "secret", "1", NoServer, DateTime.Now);
                 var parent = Parent(new UserPreferences("alice", "secret"));
                 var nodelets = Ui.Field<ComboBox>(parent, "cboNodelets");
                 nodelets.SelectedItem = "Log Viewer";

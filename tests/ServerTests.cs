@@ -284,6 +284,7 @@ namespace E2LinkAndLogger.Tests
                 Ui.WaitFor(() => grid.CaptionText == "User Search: 1 - 20");
                 Assert.Equal("a broken umbrella", Cell(grid, 0, 1));
                 Ui.Call(search, "cmdNext_Click", search, EventArgs.Empty);
+                Ui.WaitFor(() => grid.CaptionText == "User Search: 21 - 40");
                 Ui.Call(search, "cmdNext_Click", search, EventArgs.Empty);
                 Ui.WaitFor(() => grid.CaptionText == "User Search: 41 - 56");
 
