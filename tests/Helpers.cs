@@ -110,6 +110,14 @@ namespace E2LinkAndLogger.Tests
 
     public static class Ui
     {
+        // The main window as frmParent_Load leaves it once a user has logged in
+        public static frmParent Parent(UserPreferences prefs)
+        {
+            var parent = new frmParent();
+            parent.GetType().GetField("userPreferences", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(parent, prefs);
+            return parent;
+        }
+
         public static T Field<T>(object form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);

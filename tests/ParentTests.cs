@@ -11,13 +11,6 @@ namespace E2LinkAndLogger.Tests
         // Where no server listens, so that the threads that a new Login starts end at once
         private const string NoServer = "http://127.1:9/";
 
-        private static frmParent Parent(UserPreferences prefs)
-        {
-            var parent = new frmParent();
-            parent.GetType().GetField("userPreferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(parent, prefs);
-            return parent;
-        }
-
         [Fact]
         public void ExitBlanksThePasswordUnlessItIsRemembered()
         {
@@ -26,8 +19,8 @@ namespace E2LinkAndLogger.Tests
                 dir.AddNoder("alice", "secret", "0", "http://127.1/", DateTime.Now);
                 dir.AddNoder("bob", "hunter2", "1", "http://127.1/", DateTime.Now);
 
-                Ui.Call(Parent(new UserPreferences("alice", "secret")), "frmParent_Closed", null, EventArgs.Empty);
-                Ui.Call(Parent(new UserPreferences("bob", "hunter2")), "frmParent_Closed", null, EventArgs.Empty);
+                Ui.Call(Ui.Parent(new UserPreferences("alice", "secret")), "frmParent_Closed", null, EventArgs.Empty);
+                Ui.Call(Ui.Parent(new UserPreferences("bob", "hunter2")), "frmParent_Closed", null, EventArgs.Empty);
 
                 Assert.Equal("", dir.Sql("SELECT e2password FROM Noders WHERE username='alice'"));
                 Assert.Equal("hunter2", dir.Sql("SELECT e2password FROM Noders WHERE username='bob'"));
@@ -46,7 +39,7 @@ namespace E2LinkAndLogger.Tests
                 prefs.SetDBPreferences();
                 foreach (string table in new[] { "MySession", "MyNode", "MyScratchPad" })
                     dir.Sql("INSERT INTO " + table + " (username) VALUES ('alice')");
-                var parent = Parent(prefs);
+                var parent = Ui.Parent(prefs);
                 bool loginShown = false;
 
                 using (new MessageBoxes("Yes"))
@@ -66,7 +59,7 @@ namespace E2LinkAndLogger.Tests
             using (var dir = new WorkDir())
             {
                 dir.AddNoder("alice", "secret", "1", NoServer, DateTime.Now);
-                var parent = Parent(new UserPreferences("alice", "secret"));
+                var parent = Ui.Parent(new UserPreferences("alice", "secret"));
                 var nodelets = Ui.Field<ComboBox>(parent, "cboNodelets");
                 nodelets.SelectedItem = "Log Viewer";
 

@@ -8,13 +8,6 @@ namespace E2LinkAndLogger.Tests
 {
     public class ServerTests
     {
-        private static frmParent Parent(UserPreferences prefs)
-        {
-            var parent = new frmParent();
-            parent.GetType().GetField("userPreferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(parent, prefs);
-            return parent;
-        }
-
         private static string Text(AxSHDocVw.AxWebBrowser browser)
         {
             return System.Text.RegularExpressions.Regex.Replace(browser.Page.Text, "\\s+", " ");
@@ -66,7 +59,7 @@ namespace E2LinkAndLogger.Tests
             using (var dir = new WorkDir())
             using (var e2 = new StandIn())
             {
-                var parent = Parent(e2.LogIn("sampleuser", "sample"));
+                var parent = Ui.Parent(e2.LogIn("sampleuser", "sample"));
                 using (var boxes = new MessageBoxes("No"))
                 {
                     Ui.Call(parent, "CheckForUpdate");
@@ -82,7 +75,7 @@ namespace E2LinkAndLogger.Tests
             using (var e2 = new StandIn())
             {
                 var prefs = e2.LogIn("sampleuser", "sample");
-                Ui.Call(Parent(prefs), "GetLowWUs");
+                Ui.Call(Ui.Parent(prefs), "GetLowWUs");
 
                 Assert.Equal(new[] { "garage sale", "thunderstorm", "bus transfer" }, new[] { prefs.LowWU1, prefs.LowWU2, prefs.LowWU3 });
                 Assert.True(prefs.LastLowWUDate > DateTime.Now.AddMinutes(-1));
