@@ -71,7 +71,7 @@ namespace E2LinkAndLogger
 			this.gridBestUsers.Name = "gridBestUsers";
 			this.gridBestUsers.ReadOnly = true;
 			this.gridBestUsers.Size = new System.Drawing.Size(416, 216);
-			this.gridBestUsers.TabIndex = 0;
+			this.gridBestUsers.TabIndex = 4;
 			this.gridBestUsers.CurrentCellChanged += new System.EventHandler(this.dataGrid1_CurrentCellChanged);
 			// 
 			// groupBox1

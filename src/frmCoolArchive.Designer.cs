@@ -65,7 +65,7 @@ namespace E2LinkAndLogger
             this.gridCoolArchive.Name = "gridCoolArchive";
             this.gridCoolArchive.ReadOnly = true;
             this.gridCoolArchive.Size = new System.Drawing.Size(376, 272);
-            this.gridCoolArchive.TabIndex = 0;
+            this.gridCoolArchive.TabIndex = 13;
             this.gridCoolArchive.CurrentCellChanged += new System.EventHandler(this.gridCoolArchive_CurrentCellChanged);
             // 
             // label1

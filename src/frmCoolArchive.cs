@@ -235,7 +235,7 @@ namespace E2LinkAndLogger
 			
 			gridCoolArchive.CaptionText = "Cooled Writeups: " + (startat + 1) + " - " + i;
 
-			if (i <= startat + 1)
+			if (i < startat + 1)
 				startat -= (int) numWriteups.Value;
 		}
 

@@ -66,7 +66,7 @@ namespace E2LinkAndLogger
 			this.gridEditorCools.PreferredColumnWidth = 150;
 			this.gridEditorCools.ReadOnly = true;
 			this.gridEditorCools.Size = new System.Drawing.Size(368, 192);
-			this.gridEditorCools.TabIndex = 0;
+			this.gridEditorCools.TabIndex = 8;
 			this.gridEditorCools.CurrentCellChanged += new System.EventHandler(this.gridEditorCools_CurrentCellChanged);
 			// 
 			// label1

@@ -190,7 +190,7 @@ namespace E2LinkAndLogger {
 			this.gridNewWriteups.Name = "gridNewWriteups";
 			this.gridNewWriteups.ReadOnly = true;
 			this.gridNewWriteups.Size = new System.Drawing.Size(392, 240);
-			this.gridNewWriteups.TabIndex = 0;
+			this.gridNewWriteups.TabIndex = 10;
 			this.gridNewWriteups.CurrentCellChanged += new System.EventHandler(this.dataGrid1_CurrentCellChanged);
 			// 
 			// frmNewWriteups

@@ -585,7 +585,8 @@ namespace E2LinkAndLogger
                     login.Dispose();
                     if (userPreferences == null)
                     {
-                        Dispose();
+                        BeginInvoke(new MethodInvoker(Dispose));
+                        return;
                     }
                     break;
                 }
@@ -776,7 +777,7 @@ namespace E2LinkAndLogger
 
         private void menuFileNew_Click(object sender, System.EventArgs e)
         {
-            for (int i = 0; i < MdiChildren.Length; i++)
+            for (int i = MdiChildren.Length - 1; i >= 0; i--)
             {
                 MdiChildren[i].Close();
             }

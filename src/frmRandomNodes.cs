@@ -85,7 +85,7 @@ namespace E2LinkAndLogger
 			this.dataGrid1.PreferredColumnWidth = 200;
 			this.dataGrid1.ReadOnly = true;
 			this.dataGrid1.Size = new System.Drawing.Size(416, 192);
-			this.dataGrid1.TabIndex = 1;
+			this.dataGrid1.TabIndex = 5;
 			this.dataGrid1.CurrentCellChanged += new System.EventHandler(this.dataGrid1_CurrentCellChanged_1);
 			// 
 			// cmdRefresh

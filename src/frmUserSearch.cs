@@ -107,7 +107,7 @@ namespace E2LinkAndLogger
             this.gridUserSearch.Location = new System.Drawing.Point(8, 8);
             this.gridUserSearch.Name = "gridUserSearch";
             this.gridUserSearch.Size = new System.Drawing.Size(400, 232);
-            this.gridUserSearch.TabIndex = 0;
+            this.gridUserSearch.TabIndex = 13;
             this.gridUserSearch.CurrentCellChanged += new System.EventHandler(this.gridUserSearch_CurrentCellChanged);
             // 
             // groupBox1

@@ -62,14 +62,58 @@ namespace E2LinkAndLogger.Tests
                 var parent = Ui.Parent(new UserPreferences("alice", "secret"));
                 var nodelets = Ui.Field<ComboBox>(parent, "cboNodelets");
                 nodelets.SelectedItem = "Log Viewer";
+                nodelets.SelectedItem = "Soft Linker";
+                nodelets.SelectedItem = "Writeup Editor/Scratchpad";
 
                 Assert.Same(parent, parent.logViewer.MdiParent);
+                Assert.Equal(3, parent.MdiChildren.Length);
                 Assert.Equal(0, nodelets.SelectedIndex);
                 Ui.Call(parent, "menuWindowTileVertical_Click", parent, EventArgs.Empty);
 
                 using (Ui.OnShown<frmLogin>(login => login.DialogResult = DialogResult.Cancel))
                     Ui.Call(parent, "menuFileNew_Click", parent, EventArgs.Empty);
-                Assert.True(parent.logViewer.IsDisposed);
+                Assert.Empty(parent.MdiChildren);
+            }
+        }
+
+        [Fact]
+        public void CancellingLoginAtStartEndsTheProgram()
+        {
+            using (var dir = new WorkDir())
+            {
+                var parent = new frmParent();
+                using (Ui.OnShown<frmLogin>(login => login.DialogResult = DialogResult.Cancel))
+                    Application.Run(parent);
+
+                Assert.True(parent.IsDisposed);
+                Assert.Null(Ui.Field<UserPreferences>(parent, "userPreferences"));
+            }
+        }
+
+        [Fact]
+        public void AGridWindowFromTheNodeletBoxLeavesTheMainWindowReset()
+        {
+            using (var dir = new WorkDir())
+            using (var e2 = new StandIn())
+            {
+                e2.LogIn("sampleuser", "sample");
+                var parent = new frmParent();
+                using (var boxes = new MessageBoxes("No"))
+                using (Ui.OnShown<frmLogin>(login => login.DialogResult = DialogResult.OK))
+                {
+                    parent.Show();
+                    Ui.WaitFor(() => boxes.Texts.Count == 1); // the update check
+                }
+                var nodelets = Ui.Field<ComboBox>(parent, "cboNodelets");
+                parent.Activate();
+                nodelets.Focus();
+                nodelets.SelectedItem = "Cool Archive";
+
+                Assert.Equal(Cursors.Default, parent.Cursor);
+                Assert.Equal(0, nodelets.SelectedIndex);
+                Assert.False(File.Exists("error.log"));
+                Ui.WaitFor(() => Ui.Field<DataGrid>(parent.coolArchive, "gridCoolArchive").CaptionText != "" && Ui.Field<UserPreferences>(parent, "userPreferences").LastLowWUDate > DateTime.Now.AddMinutes(-1));
+                parent.Dispose();
             }
         }
 

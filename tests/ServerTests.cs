@@ -159,6 +159,10 @@ namespace E2LinkAndLogger.Tests
                 Ui.Call(archive, "cmdRefresh_Click", archive, EventArgs.Empty);
                 Ui.WaitFor(() => grid.CaptionText == "Cooled Writeups: 1 - 1");
                 Assert.Equal(new[] { "Rainy Day Soup (recipe)", "sampleuser", "quillfox" }, new[] { Cell(grid, 0, 1), Cell(grid, 0, 2), Cell(grid, 0, 3) });
+                grid.CaptionText = "";
+                Ui.Call(archive, "RefreshCoolArchive"); // as the window's own refresher does
+                Ui.WaitFor(() => grid.CaptionText != "");
+                Assert.Equal("Cooled Writeups: 1 - 1", grid.CaptionText);
 
                 Ui.Field<RadioButton>(archive, "chkListAll").Checked = true;
                 Ui.Field<ComboBox>(archive, "cboSortOrder").Text = "Lowest Rep";
