@@ -485,6 +485,15 @@ namespace E2LinkAndLogger
 				}
 			}
 
+			//Make sure the server url is entered
+			Regex findURL = new Regex("http://([A-Za-z0-9\\-]+[\\.][A-Za-z0-9\\-]+)+/",RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+			if (!findURL.Match(txtServer.Text.Trim()).Success)
+			{
+				MessageBox.Show("You did not enter a valid URL for the E2 Server.  Make sure the server name:\n * starts with 'http://'\n * contains a valid domain name\n * ends with a forward slash '/'","Warning",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				txtServer.Focus();
+				return;
+			}
+
 			userPreferences.Server = txtServer.Text.Trim();
 			userPreferences.Password = txtPassword.Text;
 			userPreferences.RememberPassword = chkRememberPassword.Checked ? 1 : 0;
@@ -507,6 +516,8 @@ namespace E2LinkAndLogger
 			userPreferences.FollowSoftLinks = chkFollowSoftLinks.Checked ? 1 : 0;
 			userPreferences.SoftLinkSleepTime = Convert.ToInt32(txtSoftLinkSleepTime.Text.Trim()) * 1000;
 			userPreferences.SetDBPreferences();
+			//Raises times under the program's minimums, as at login
+			userPreferences.GetDBPreferences();
 
 			DialogResult = DialogResult.OK;
 			Close();

@@ -20,6 +20,7 @@ namespace E2LinkAndLogger.Tests
                 Ui.Field<TextBox>(dialog, "txtServer").Text = "http://e2.example/";
                 Ui.Field<CheckBox>(dialog, "chkRememberPassword").Checked = true;
                 Ui.Field<TextBox>(dialog, "txtPublicRefresh").Text = "90";
+                Ui.Field<TextBox>(dialog, "txtPrivateRefresh").Text = "30";
                 Ui.Field<TextBox>(dialog, "txtDaysToTrack").Text = "45";
                 Ui.Field<CheckedListBox>(dialog, "lstHomeNodeLists").SetItemChecked(1, false);
                 Ui.Field<TextBox>(dialog, "txtNodegelDaylogChar").Text = "D";
@@ -28,6 +29,7 @@ namespace E2LinkAndLogger.Tests
 
                 var read = new UserPreferences("alice", "");
                 Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.Equal(600000, prefs.ChatterboxPrivateRefresh); // under two minutes: raised as at login
                 Assert.Equal("http://e2.example/", read.Server);
                 Assert.Equal(1, read.RememberPassword);
                 Assert.Equal(90000, read.ChatterboxPublicRefresh);
@@ -39,7 +41,7 @@ namespace E2LinkAndLogger.Tests
         }
 
         [Fact]
-        public void AFieldWithoutANumberIsRefusedAndNothingSaved()
+        public void AFieldWithoutANumberOrAServerWithoutItsSlashIsRefusedAndNothingSaved()
         {
             using (var dir = new WorkDir())
             {
@@ -52,6 +54,10 @@ namespace E2LinkAndLogger.Tests
                 {
                     Ui.Call(dialog, "cmdOK_Click", dialog, EventArgs.Empty);
                     Assert.Contains("Nodegel visualizer height", boxes.Texts[0]);
+                    Ui.Field<TextBox>(dialog, "txtNodegelHeight").Text = "2";
+                    Ui.Field<TextBox>(dialog, "txtServer").Text = "http://127.1";
+                    Ui.Call(dialog, "cmdOK_Click", dialog, EventArgs.Empty);
+                    Assert.Contains("ends with a forward slash", boxes.Texts[1]);
                 }
 
                 Assert.Equal("http://127.1/", new UserPreferences("alice", "").Server);
