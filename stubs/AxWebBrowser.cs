@@ -1,7 +1,7 @@
 // Stand-in for Internet Explorer's ActiveX browser control (AxSHDocVw.AxWebBrowser), a Windows-only
 // renderer that can't be had here. A plain control with the members frmChatterbox uses: Navigate reads
-// a local page (file: URL), shows its text with each <A href> as a clickable link, and raises
-// BeforeNavigate2 and NavigateComplete2 as the real control does. Clicking a link navigates to it.
+// a local page (file: URL), shows its text a line to a LinkLabel with each <A href> as a clickable link,
+// and raises BeforeNavigate2 and NavigateComplete2 as the real control does. Clicking a link navigates to it.
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -35,22 +35,22 @@ namespace AxSHDocVw
 
     public delegate void DWebBrowserEvents2_NavigateComplete2EventHandler(object sender, DWebBrowserEvents2_NavigateComplete2Event e);
 
-    public class AxWebBrowser : Panel, ISupportInitialize
+    public class AxWebBrowser : FlowLayoutPanel, ISupportInitialize
     {
+        // Mono's LinkLabel measures each piece of text and each link as a character range, and GDI+ takes at most 32
+        private const int LinksPerLabel = 10;
         public event DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
         public event DWebBrowserEvents2_NavigateComplete2EventHandler NavigateComplete2;
         public ContainerControl ContainingControl;
         public AxHost.State OcxState;
-        public readonly LinkLabel Page = new LinkLabel();
         private string location = "";
 
         public AxWebBrowser()
         {
             AutoScroll = true;
+            FlowDirection = FlowDirection.TopDown;
+            WrapContents = false;
             BackColor = System.Drawing.SystemColors.Window;
-            Page.AutoSize = true;
-            Page.LinkClicked += Page_LinkClicked;
-            Controls.Add(Page);
         }
 
         public void BeginInit()
@@ -91,33 +91,56 @@ namespace AxSHDocVw
                 NavigateComplete2(this, new DWebBrowserEvents2_NavigateComplete2Event(url));
         }
 
-        // The page's text, with its links; tags other than <A href> are dropped
+        // The page's text, a LinkLabel a line, with its links; tags other than <A href> are dropped
         private void Show(string html)
         {
             html = Regex.Replace(Regex.Replace(html, "<HEAD>[\\s\\S]*?</HEAD>", "", RegexOptions.IgnoreCase), "\\s+", " ");
             html = Regex.Replace(html, "<(BR|HR|/P)[^>]*>", "\n", RegexOptions.IgnoreCase);
-            System.Collections.ArrayList links = new System.Collections.ArrayList();
-            string text = "";
             Regex link = new Regex("<A[^>]*?href=\"([^\"]*)\"[^>]*>([\\s\\S]*?)</A>|<[^>]*>|&[#0-9a-z]+;", RegexOptions.IgnoreCase);
-            int at = 0;
-            foreach (Match m in link.Matches(html))
+            SuspendLayout();
+            while (Controls.Count > 0)
+                Controls[0].Dispose();
+            foreach (string line in html.Split('\n'))
             {
-                text += html.Substring(at, m.Index - at);
-                at = m.Index + m.Length;
-                if (m.Value.StartsWith("&"))
-                    text += Decode(m.Value);
-                else if (m.Groups[1].Success)
+                System.Collections.ArrayList links = new System.Collections.ArrayList();
+                string text = "";
+                int at = 0;
+                foreach (Match m in link.Matches(line))
                 {
-                    string label = Decode(Regex.Replace(m.Groups[2].ToString(), "<[^>]*>", ""));
-                    links.Add(new LinkLabel.Link(text.Length, label.Length, m.Groups[1].ToString()));
-                    text += label;
+                    text += line.Substring(at, m.Index - at);
+                    at = m.Index + m.Length;
+                    if (m.Value.StartsWith("&"))
+                        text += Decode(m.Value);
+                    else if (m.Groups[1].Success)
+                    {
+                        // A line with more links goes on in another label
+                        if (links.Count == LinksPerLabel)
+                        {
+                            AddLine(text, links);
+                            links = new System.Collections.ArrayList();
+                            text = "";
+                        }
+                        string label = Decode(Regex.Replace(m.Groups[2].ToString(), "<[^>]*>", ""));
+                        links.Add(new LinkLabel.Link(text.Length, label.Length, m.Groups[1].ToString()));
+                        text += label;
+                    }
                 }
+                AddLine(text + line.Substring(at), links);
             }
-            Page.Text = text + html.Substring(at);
-            Page.Links.Clear();
+            ResumeLayout();
+        }
+
+        private void AddLine(string text, System.Collections.ArrayList links)
+        {
+            LinkLabel page = new LinkLabel();
+            page.AutoSize = true;
+            page.MaximumSize = new System.Drawing.Size(Math.Max(ClientSize.Width - 24, 1), 0);
+            page.Text = text;
+            page.Links.Clear();
             foreach (LinkLabel.Link l in links)
-                Page.Links.Add(l);
-            Page.MaximumSize = new System.Drawing.Size(Math.Max(ClientSize.Width - 4, 1), 0);
+                page.Links.Add(l);
+            page.LinkClicked += Page_LinkClicked;
+            Controls.Add(page);
         }
 
         private static string Decode(string s)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
@@ -8,9 +9,22 @@ namespace E2LinkAndLogger.Tests
 {
     public class ServerTests
     {
+        // The page that the browser stand-in shows, a label a line
         private static string Text(AxSHDocVw.AxWebBrowser browser)
         {
-            return System.Text.RegularExpressions.Regex.Replace(browser.Page.Text, "\\s+", " ");
+            return System.Text.RegularExpressions.Regex.Replace(string.Join("\n", browser.Controls.Cast<LinkLabel>().Select(l => l.Text)), "\\s+", " ");
+        }
+
+        private static LinkLabel.Link Link(AxSHDocVw.AxWebBrowser browser, Func<string, bool> href)
+        {
+            return browser.Controls.Cast<LinkLabel>().SelectMany(l => l.Links.Cast<LinkLabel.Link>()).Last(l => href(l.LinkData.ToString()));
+        }
+
+        // Clicks the link as the user does, through its label
+        private static void Click(AxSHDocVw.AxWebBrowser browser, LinkLabel.Link link)
+        {
+            LinkLabel label = browser.Controls.Cast<LinkLabel>().Single(l => l.Links.Contains(link));
+            Ui.Call(label, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link));
         }
 
         private static string Cell(DataGrid grid, int row, int column)
@@ -91,19 +105,19 @@ namespace E2LinkAndLogger.Tests
                 var prefs = e2.LogIn("sampleuser", "sample");
                 var chatterbox = new frmChatterbox(1, ref prefs);
                 chatterbox.Show();
-                var chatter = Ui.Field<AxSHDocVw.AxWebBrowser>(chatterbox, "axBrowserChatterbox").Page;
+                var chatter = Ui.Field<AxSHDocVw.AxWebBrowser>(chatterbox, "axBrowserChatterbox");
                 var talk = Ui.Field<TextBox>(chatterbox, "txtTalk");
-                Ui.WaitFor(() => chatter.Text.Contains("<quillfox> Good morning, outside!"));
+                Ui.WaitFor(() => Text(chatter).Contains("<quillfox> Good morning, outside!"));
                 Ui.WaitFor(() => Ui.Field<DataGrid>(chatterbox, "gridOtherUsers").CaptionText == "5 Other Users Online");
 
                 talk.Text = "/me reads [Stone Soup]";
                 Ui.Call(chatterbox, "cmdTalk_Click", chatterbox, EventArgs.Empty);
-                Ui.WaitFor(() => chatter.Text.Contains("sampleuser reads Stone Soup"));
-                Assert.Contains(chatter.Links.Cast<LinkLabel.Link>(), l => l.LinkData.ToString().StartsWith(StandIn.Url + "index.pl?node=Stone Soup&lastnode_id="));
+                Ui.WaitFor(() => Text(chatter).Contains("sampleuser reads Stone Soup"));
+                Link(chatter, href => href.StartsWith(StandIn.Url + "index.pl?node=Stone Soup&lastnode_id="));
 
                 Ui.Call(chatterbox, "GetAvailableRooms");
                 Ui.Field<ComboBox>(chatterbox, "cboAvailableRooms").SelectedItem = "Political Asylum (553146)";
-                Ui.WaitFor(() => chatter.Text.Contains("Debate, don't bite."));
+                Ui.WaitFor(() => Text(chatter).Contains("Debate, don't bite."));
                 Assert.Equal("553146", e2.Server.Data.Elements("user").Single(u => (string)u.Attribute("name") == "sampleuser").Attribute("room").Value);
                 chatterbox.Close();
             }
@@ -119,12 +133,11 @@ namespace E2LinkAndLogger.Tests
                 var chatterbox = new frmChatterbox(1, ref prefs);
                 chatterbox.Show();
                 var browser = Ui.Field<AxSHDocVw.AxWebBrowser>(chatterbox, "axBrowserPrivateMessages");
-                Ui.WaitFor(() => browser.Page.Text.Contains("lannolio says"));
+                Ui.WaitFor(() => Text(browser).Contains("lannolio says"));
                 Assert.Contains("(r) (ra) (e2clients) marbleowl says The client meeting is on Friday.", Text(browser));
-                Assert.DoesNotContain("Welcome to E2", browser.Page.Text);
+                Assert.DoesNotContain("Welcome to E2", Text(browser));
 
-                var reply = browser.Page.Links.Cast<LinkLabel.Link>().First(l => l.LinkData.ToString() == "tmpPrivateMessages.htm?msg=lannolio");
-                Ui.Call(browser, "Page_LinkClicked", browser.Page, new LinkLabelLinkClickedEventArgs(reply));
+                Click(browser, Link(browser, href => href == "tmpPrivateMessages.htm?msg=lannolio"));
                 var talk = Ui.Field<TextBox>(chatterbox, "txtTalk");
                 Assert.Equal("/msg lannolio ", talk.Text);
                 talk.Text += "thanks!";
@@ -137,6 +150,44 @@ namespace E2LinkAndLogger.Tests
                 prefs.ChatterboxShowArchive = 1;
                 Ui.Call(chatterbox, "RefreshPrivateMessages");
                 Ui.WaitFor(() => Text(browser).Contains("[A] (r) quillfox says Welcome to E2!"));
+                chatterbox.Close();
+            }
+        }
+
+        [Fact]
+        public void ChatterboxShowsEveryMessageOfABusyRoom()
+        {
+            using (var dir = new WorkDir())
+            using (var e2 = new StandIn())
+            {
+                var prefs = e2.LogIn("sampleuser", "sample");
+                foreach (string user in new[] { "marbleowl owl", "lannolio author" })
+                {
+                    var client = new WebClient();
+                    client.DownloadString(StandIn.Url + "index.pl?op=login&user=" + user.Replace(" ", "&passwd="));
+                    client.Headers["Cookie"] = client.ResponseHeaders["Set-Cookie"];
+                    for (int i = 1; i <= 10; i++)
+                    {
+                        client.UploadValues(StandIn.Url + "index.pl", new NameValueCollection { { "op", "message" }, { "message", "Note " + i + " from " + user.Split(' ')[0] + ": see [Stone Soup] and [Rainy Day Soup|soup " + i + "]" } });
+                        if (i <= 4)
+                            client.UploadValues(StandIn.Url + "index.pl", new NameValueCollection { { "op", "message" }, { "message", "/msg sampleuser Private " + i + " about [node " + i + "]" } });
+                    }
+                }
+                var chatterbox = new frmChatterbox(1, ref prefs);
+                chatterbox.Show();
+                var chatter = Ui.Field<AxSHDocVw.AxWebBrowser>(chatterbox, "axBrowserChatterbox");
+                var messages = Ui.Field<AxSHDocVw.AxWebBrowser>(chatterbox, "axBrowserPrivateMessages");
+                Ui.WaitFor(() => Text(chatter).Contains("Note 10 from lannolio") && Text(messages).Contains("lannolio says Private 4"));
+
+                foreach (string user in new[] { "marbleowl", "lannolio" })
+                    for (int i = 1; i <= 10; i++)
+                    {
+                        Assert.Contains("<" + user + "> Note " + i + " from " + user + ": see Stone Soup and soup " + i + " ", Text(chatter) + " ");
+                        if (i <= 4)
+                            Assert.Contains(user + " says Private " + i + " about node " + i, Text(messages));
+                    }
+                Click(messages, Link(messages, href => href == "tmpPrivateMessages.htm?msg=lannolio"));
+                Assert.Equal("/msg lannolio ", Ui.Field<TextBox>(chatterbox, "txtTalk").Text);
                 chatterbox.Close();
             }
         }
